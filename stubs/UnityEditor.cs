@@ -28,7 +28,7 @@ namespace UnityEditor
 
     public class MonoScript : Object { }
 
-    public enum MessageType { None, Info, Warning, Error }
+    public enum MessageType { Warning = 2 }
 
     /// <summary>The types and methods of the loaded script assemblies: those built against this stand-in.</summary>
     public static class TypeCache

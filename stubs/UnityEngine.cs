@@ -72,7 +72,7 @@ namespace UnityEngine
         public GUIContent(string text) { this.text = text; }
     }
 
-    public enum FontStyle { Normal, Bold }
+    public enum FontStyle { Bold = 1 }
 
     public class GUIStyleState
     {
