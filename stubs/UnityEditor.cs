@@ -194,7 +194,7 @@ namespace UnityEditor
         public PropType type { get; }
         /// <summary>The MaterialPropertyDrawer class that the shader names for this property, or null.</summary>
         public string drawer { get; }
-        public Object[] targets { get; }
+        private readonly Material[] _targets;
 
         public MaterialProperty(string name, string displayName, PropType type, string drawer, Material[] targets)
         {
@@ -202,15 +202,15 @@ namespace UnityEditor
             this.displayName = displayName;
             this.type = type;
             this.drawer = drawer;
-            this.targets = targets;
+            _targets = targets;
         }
 
         public Vector4 vectorValue
         {
-            get => ((Material)targets[0]).GetVector(name);
+            get => _targets[0].GetVector(name);
             set
             {
-                foreach (Material material in targets)
+                foreach (var material in _targets)
                     material.SetVector(name, value);
             }
         }
@@ -221,7 +221,7 @@ namespace UnityEditor
             set => vectorValue = new Vector4(value, 0, 0, 0);
         }
 
-        public bool hasMixedValue => targets.Any(t => !((Material)t).GetVector(name).Equals(vectorValue));
+        public bool hasMixedValue => _targets.Any(t => !t.GetVector(name).Equals(vectorValue));
     }
 
     public abstract class MaterialPropertyDrawer
@@ -240,7 +240,7 @@ namespace UnityEditor
             var drawer = TypeCache.GetTypesDerivedFrom<MaterialPropertyDrawer>().FirstOrDefault(t => t.Name == prop.drawer);
             if (drawer != null)
             {
-                var row = new Rect(0, 0, 320, 18);
+                var row = new Rect { width = 320 };
                 ((MaterialPropertyDrawer)Activator.CreateInstance(drawer)).OnGUI(row, prop, new GUIContent(label), this);
                 return;
             }
