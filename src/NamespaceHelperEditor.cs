@@ -57,6 +57,11 @@ public class NamespaceHelperEditor : Editor
         EditorApplication.projectChanged += Setup;
     }
 
+    private void OnDestroy()
+    {
+        EditorApplication.projectChanged -= Setup;
+    }
+
     private void Setup()
     {
         _fontStyle = new GUIStyle() { fontSize = 18 };
@@ -253,6 +258,7 @@ public class NamespaceHelperEditor : Editor
             EditorGUILayout.EndHorizontal();
         }
 
+        EditorGUILayout.EndFoldoutHeaderGroup();
     }
 
     #endregion
@@ -349,8 +355,8 @@ public class NamespaceHelperEditor : Editor
     {
         string content = File.ReadAllText(filePath);
 
-        string nspPatern = @"\bnamespace\s+([a-zA-Z_][\w\.]*)";
-        Match match = Regex.Match(content, nspPatern);
+        string nspPatern = @"^[ \t]*namespace\s+([a-zA-Z_][\w\.]*)";
+        Match match = Regex.Match(content, nspPatern, RegexOptions.Multiline);
         if (match.Success && match.Groups.Count > 1)
         {
             return match.Groups[1].Value;
@@ -373,9 +379,9 @@ public class NamespaceHelperEditor : Editor
         if (content.Length == 0)
             return;
 
-        string nspPatern = @"\bnamespace\s+([a-zA-Z_]\w*(?:\.[a-zA-Z_]\w*)*)";
+        string nspPatern = @"^([ \t]*)namespace\s+([a-zA-Z_]\w*(?:\.[a-zA-Z_]\w*)*)";
 
-        string newContent = Regex.Replace(content, nspPatern, "namespace " + newNamepsace);
+        string newContent = Regex.Replace(content, nspPatern, "${1}namespace " + newNamepsace, RegexOptions.Multiline);
 
         File.WriteAllText(filePath, newContent);
     }

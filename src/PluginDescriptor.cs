@@ -11,7 +11,7 @@ public class PluginDescriptor : ScriptableObject
     /// <summary>
     /// Evaluated when an instance is created, in the day/month/year form that the editor validates.
     /// </summary>
-    public string DateVersion = DateTime.Now.ToString("dd/MM/yyyy");
+    public string DateVersion = DateTime.Now.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
     public string Author;
     [Space]
     public MonoScript[] Scripts;

@@ -44,6 +44,7 @@ public class PluginDescriptorEditor : Editor
                 _scripts = GetScriptsReference(scriptsGuids);
 
                 descriptor.Scripts = _scripts;
+                EditorUtility.SetDirty(descriptor);
             }
         }
         EditorGUILayout.EndFoldoutHeaderGroup();
@@ -52,7 +53,7 @@ public class PluginDescriptorEditor : Editor
         // edited.
         if (!Regex.IsMatch(descriptor.DateVersion, DATE_PATERN))
         {
-            descriptor.DateVersion = System.DateTime.Now.ToString("dd/MM/yyyy");
+            descriptor.DateVersion = System.DateTime.Now.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
         }
 
         if (!Regex.IsMatch(descriptor.Version, VERSION_PATERN))

@@ -141,9 +141,18 @@ namespace UnityEditor
 
         public static bool Foldout(bool foldout, string content) => GUIScreen.Control("Foldout", content, foldout);
 
-        public static bool BeginFoldoutHeaderGroup(bool foldout, string content) => Foldout(foldout, content);
+        private static bool _foldoutHeaderGroupOpen;
 
-        public static void EndFoldoutHeaderGroup() { }
+        /// <summary>As in Unity, a header group begun while another is open (in this frame or an earlier one) logs an error.</summary>
+        public static bool BeginFoldoutHeaderGroup(bool foldout, string content)
+        {
+            if (_foldoutHeaderGroupOpen)
+                Debug.LogError("You can't nest Foldout Headers, end it with EndFoldoutHeaderGroup.");
+            _foldoutHeaderGroupOpen = true;
+            return Foldout(foldout, content);
+        }
+
+        public static void EndFoldoutHeaderGroup() => _foldoutHeaderGroupOpen = false;
 
         /// <summary>Takes an asset path; one that holds no OBJTYPE gives none.</summary>
         public static Object ObjectField(Object obj, Type objType, bool allowSceneObjects)

@@ -39,11 +39,14 @@ public class JobTests
     [Fact]
     public void MirrorGuiDrawsTheBackgroundOptionsAndTheCutoutPreset()
     {
-        string project = Materials("mirror.json", @"{ ""_CustomProbeBoundsMin"": [-1, -1, -1, 7], ""_Cutoff"": 0.3 }");
+        string project = Materials("mirror.json", @"{ ""_CustomProbeBoundsMin"": [-1, -1, -1, 7], ""_Cutoff"": 0.3 }",
+            @"{ ""_CustomProbeBoundsMin"": [-1, -1, -1, 7], ""_CustomProbeBoundsMax"": [5, 5, 5, 5], ""_Cutoff"": 0.3 }");
         string output = Run(project, "material", "mirror.json", "Cull=2", "Blend Transparent Pixels=3", "Bounds Min=2,3,4", "Render Type=1");
         Assert.DoesNotContain("Roughness", Frame(output, 1));
         Assert.Contains("_CustomProbeBoundsMin = 2,3,4,7", output);
         Assert.Contains("material \"Mirror\": renderQueue 2450, keywords [_ALPHATEST_ON]", output);
+        Assert.Contains("material \"Glass\": renderQueue 2450, keywords [_ALPHATEST_ON]", output);
+        Assert.Contains("_CustomProbeBoundsMax = 5,5,5,5", output);
         Assert.Contains("  _AlphaClip = 1\n  _Cutoff = 0.5", output);
         Assert.Equal(2, Frame(output, 5).Split('\n').Count(line => line.Contains("IntField \"Render Queue\"")));
     }
@@ -89,6 +92,7 @@ public class JobTests
         string output = Run(project, "inspect", "Assets/Game/NamespaceHelper.asset", "Namespace:= 1My-Game..2Core.", "Rename All");
 
         Assert.Contains("TextField \"Namespace:\" = \"MyGame.Core\"", Frame(output, 2));
+        Assert.DoesNotContain("[Error]", output);
         string game = Path.Combine(project, "Assets/Game");
         Assert.False(File.Exists(Path.Combine(game, "Game.asmdef")));
         Assert.Contains("\"rootNamespace\": \"MyGame.Core\"", File.ReadAllText(Path.Combine(game, "MyGame.Core.asmdef")));
@@ -178,13 +182,16 @@ public class JobTests
     private static string Frame(string output, int number) =>
         output.Split("== frame ").First(frame => frame.StartsWith(number + ":"));
 
-    /// <summary>A project holding the example's material FILE, each material with VALUES, queue 1000, keyword _ALPHATOMASK_ON.</summary>
-    private static string Materials(string file, string values)
+    /// <summary>
+    /// A project holding the example's material FILE, material N with VALUES[N] (the last VALUES for the rest),
+    /// queue 1000, keyword _ALPHATOMASK_ON.
+    /// </summary>
+    private static string Materials(string file, params string[] values)
     {
         var json = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, file)));
-        foreach (var material in json["materials"])
+        foreach (var (material, i) in json["materials"].Select((m, i) => (m, i)))
         {
-            material["values"] = JObject.Parse(values);
+            material["values"] = JObject.Parse(values[Math.Min(i, values.Length - 1)]);
             material["renderQueue"] = 1000;
             material["keywords"] = new JArray("_ALPHATOMASK_ON");
         }

@@ -75,7 +75,7 @@ namespace Draridor.Mirrors
                     switch (blendMode)
                     {
                         case BlendMode.Opaque:
-                            target.renderQueue = (int) UnityEngine.Rendering.RenderQueue.Geometry;
+                            SetRenderQueue(materialEditor, (int) UnityEngine.Rendering.RenderQueue.Geometry);
                             zWriteProp.floatValue = 1;
                             zTestProp.floatValue = (float) UnityEngine.Rendering.CompareFunction.LessEqual;
                             srcBlendProp.floatValue = (float) UnityEngine.Rendering.BlendMode.One;
@@ -84,11 +84,14 @@ namespace Draridor.Mirrors
                             dstBlendAlphaProp.floatValue = (float) UnityEngine.Rendering.BlendMode.Zero;
                             alphaToMaskProp.floatValue = 0;
                             alphaClipProp.floatValue = 0;
-                            target.DisableKeyword("_ALPHATEST_ON");
-                            target.DisableKeyword("_ALPHATOMASK_ON");
+                            foreach (Material material in materialEditor.targets)
+                            {
+                                material.DisableKeyword("_ALPHATEST_ON");
+                                material.DisableKeyword("_ALPHATOMASK_ON");
+                            }
                             break;
                         case BlendMode.Cutout:
-                            target.renderQueue = (int) UnityEngine.Rendering.RenderQueue.AlphaTest;
+                            SetRenderQueue(materialEditor, (int) UnityEngine.Rendering.RenderQueue.AlphaTest);
                             zWriteProp.floatValue = 1;
                             zTestProp.floatValue = (float) UnityEngine.Rendering.CompareFunction.LessEqual;
                             srcBlendProp.floatValue = (float) UnityEngine.Rendering.BlendMode.One;
@@ -102,11 +105,14 @@ namespace Draridor.Mirrors
                             cutoffProp.floatValue = 0.5f;
                             // The alpha keywords are set only in these preset branches. The Custom
                             // controls below change the properties but not the keywords.
-                            target.EnableKeyword("_ALPHATEST_ON");
-                            target.DisableKeyword("_ALPHATOMASK_ON");
+                            foreach (Material material in materialEditor.targets)
+                            {
+                                material.EnableKeyword("_ALPHATEST_ON");
+                                material.DisableKeyword("_ALPHATOMASK_ON");
+                            }
                             break;
                         case BlendMode.Transparent:
-                            target.renderQueue = (int) UnityEngine.Rendering.RenderQueue.Transparent;
+                            SetRenderQueue(materialEditor, (int) UnityEngine.Rendering.RenderQueue.Transparent);
                             // Transparent surfaces do not write depth, so objects drawn after them
                             // still pass the LessEqual test behind them.
                             zWriteProp.floatValue = 0;
@@ -119,8 +125,11 @@ namespace Draridor.Mirrors
                             dstBlendAlphaProp.floatValue = (float) UnityEngine.Rendering.BlendMode.One;
                             alphaToMaskProp.floatValue = 0;
                             alphaClipProp.floatValue = 0;
-                            target.DisableKeyword("_ALPHATEST_ON");
-                            target.DisableKeyword("_ALPHATOMASK_ON");
+                            foreach (Material material in materialEditor.targets)
+                            {
+                                material.DisableKeyword("_ALPHATEST_ON");
+                                material.DisableKeyword("_ALPHATOMASK_ON");
+                            }
                             break;
                     }
                 }
@@ -201,9 +210,12 @@ namespace Draridor.Mirrors
             var prop = FindProperty(propertyName, properties, false);
             if (prop == null) return;
             Vector4 vector = prop.vectorValue;
+            EditorGUI.BeginChangeCheck();
             Vector3 newValue = EditorGUILayout.Vector3Field(prop.displayName, new Vector3(vector.x, vector.y, vector.z));
-            // Only x, y and z are editable. The existing w component is written back unchanged.
-            prop.vectorValue = new Vector4(newValue.x, newValue.y, newValue.z, vector.w);
+            // Only x, y and z are editable, and only an edit is written back, so the selected
+            // materials keep their own bounds; the existing w component is written back unchanged.
+            if (EditorGUI.EndChangeCheck())
+                prop.vectorValue = new Vector4(newValue.x, newValue.y, newValue.z, vector.w);
         }
     }
 }
