@@ -505,6 +505,8 @@ public class NamespaceHelperEditor : Editor
         string timestamp = System.DateTime.Now.ToString("yyyyMMdd-HHmmss");
 
         string backupPath = Path.Combine(backupDir, fileName + "._" + timestamp + ".txt");
+        for (int i = 2; File.Exists(backupPath); i++)
+            backupPath = Path.Combine(backupDir, fileName + "._" + timestamp + "_" + i + ".txt");
         File.Copy(sourcePath, backupPath, true);
     }
 

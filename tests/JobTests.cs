@@ -86,6 +86,8 @@ public class JobTests
     {
         string project = GameProject();
         File.Delete(Path.Combine(project, "Assets/Game/NamespaceHelper.asset"));
+        Directory.CreateDirectory(Path.Combine(project, "Assets/Game/Tools"));
+        File.WriteAllText(Path.Combine(project, "Assets/Game/Tools/Helper.cs"), "namespace OldGame.Tools { }\n");
         Assert.Contains("created Assets/Game/NamespaceHelper.asset", Run(project, "create", "- Community Modules/NamespaceHelper", "Assets/Game"));
         string guid = File.ReadAllText(Path.Combine(project, "Assets/Game/Game.asmdef.meta"));
 
@@ -101,7 +103,7 @@ public class JobTests
         Assert.StartsWith("namespace MyGame.Core {", File.ReadAllText(Path.Combine(game, "Sub/Helper.cs")));
         Assert.StartsWith("namespace OldGame.Core", File.ReadAllText(Path.Combine(project, "Assets/Other/Enemy.cs")));
         var backups = Directory.GetFiles(Path.Combine(game, "#Scripts Backup"), "*.txt").Select(Path.GetFileName).ToArray();
-        Assert.Equal(new[] { "Game.asmdef", "Helper.cs", "Player.cs" }, backups.Select(b => b.Split("._")[0]).OrderBy(b => b));
+        Assert.Equal(new[] { "Game.asmdef", "Helper.cs", "Helper.cs", "Player.cs" }, backups.Select(b => b.Split("._")[0]).OrderBy(b => b));
         Assert.Contains(backups, b => File.ReadAllText(Path.Combine(game, "#Scripts Backup", b)).StartsWith("namespace OldGame.Core"));
     }
 
