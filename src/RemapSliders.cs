@@ -15,12 +15,12 @@ public class RemapSliders : MaterialPropertyDrawer
 
         EditorGUI.showMixedValue = prop.hasMixedValue;
 
-        var w1 = EditorGUIUtility.labelWidth;
-        var w2 = EditorGUIUtility.fieldWidth;
+        var savedLabelWidth = EditorGUIUtility.labelWidth;
+        var savedFieldWidth = EditorGUIUtility.fieldWidth;
 
         // When the field is narrow, split the row roughly 45/55; for a 400 px row the label gets
         // 150 px and the field 250 px.
-        if (w2 <= 64.0f)
+        if (savedFieldWidth <= 64.0f)
         {
             var width = position.width;
             EditorGUIUtility.labelWidth = Mathf.Ceil(0.45f * width) - 30.0f;
@@ -31,8 +31,8 @@ public class RemapSliders : MaterialPropertyDrawer
         EditorGUI.MinMaxSlider(position, label, ref value.x, ref value.y, 0.0f, 1.0f);
 
         // These widths are editor-wide, so restore them before other properties draw.
-        EditorGUIUtility.labelWidth = w1;
-        EditorGUIUtility.fieldWidth = w2;
+        EditorGUIUtility.labelWidth = savedLabelWidth;
+        EditorGUIUtility.fieldWidth = savedFieldWidth;
         EditorGUI.showMixedValue = false;
 
         if (EditorGUI.EndChangeCheck())
