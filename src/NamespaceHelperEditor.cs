@@ -303,8 +303,7 @@ public class NamespaceHelperEditor : Editor
 
         for (int i = 0; i < guids.Length; i++)
         {
-            string path = AssetDatabase.GUIDToAssetPath(guids[i]);
-            paths[i] = path;
+            paths[i] = AssetDatabase.GUIDToAssetPath(guids[i]);
         }
 
         return paths;
@@ -312,15 +311,15 @@ public class NamespaceHelperEditor : Editor
 
     private string[] GetScriptsName(string[] guids)
     {
-        string[] paths = new string[guids.Length];
+        string[] names = new string[guids.Length];
 
         for (int i = 0; i < guids.Length; i++)
         {
             string path = AssetDatabase.GUIDToAssetPath(guids[i]);
-            paths[i] = Path.GetFileName(path);
+            names[i] = Path.GetFileName(path);
         }
 
-        return paths;
+        return names;
     }
 
     private MonoScript[] GetScriptsReference(string[] guids)

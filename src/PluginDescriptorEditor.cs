@@ -80,8 +80,7 @@ public class PluginDescriptorEditor : Editor
 
         for (int i = 0; i < guids.Length; i++)
         {
-            string path = AssetDatabase.GUIDToAssetPath(guids[i]);
-            paths[i] = path;
+            paths[i] = AssetDatabase.GUIDToAssetPath(guids[i]);
         }
 
         return paths;
@@ -89,15 +88,15 @@ public class PluginDescriptorEditor : Editor
 
     private string[] GetScriptsName(string[] guids)
     {
-        string[] paths = new string[guids.Length];
+        string[] names = new string[guids.Length];
 
         for (int i = 0; i < guids.Length; i++)
         {
             string path = AssetDatabase.GUIDToAssetPath(guids[i]);
-            paths[i] = Path.GetFileName(path);
+            names[i] = Path.GetFileName(path);
         }
 
-        return paths;
+        return names;
     }
 
     private MonoScript[] GetScriptsReference(string[] guids)
