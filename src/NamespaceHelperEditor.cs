@@ -179,7 +179,7 @@ public class NamespaceHelperEditor : Editor
             EditorGUILayout.Space(6);
             EditorGUILayout.BeginHorizontal();
 
-            so.ASMDEFAsset = (AssemblyDefinitionAsset)EditorGUILayout.ObjectField((UnityEngine.Object)so.ASMDEFAsset, typeof(AssemblyDefinitionAsset), false);
+            so.ASMDEFAsset = (AssemblyDefinitionAsset)EditorGUILayout.ObjectField(so.ASMDEFAsset, typeof(AssemblyDefinitionAsset), false);
 
 
             // This early return must close both the horizontal and the foldout group opened above,
@@ -369,7 +369,7 @@ public class NamespaceHelperEditor : Editor
     /// "namespace C" both become the new value. The backup is taken even when the file turns out to
     /// be empty.
     /// </summary>
-    private void SetCsScriptNamespaceName(string filePath, string newNamepsace)
+    private void SetCsScriptNamespaceName(string filePath, string newNamespace)
     {
         SaveFileToTMP(filePath);
 
@@ -380,7 +380,7 @@ public class NamespaceHelperEditor : Editor
 
         string nspPatern = @"^([ \t]*)namespace\s+([a-zA-Z_]\w*(?:\.[a-zA-Z_]\w*)*)";
 
-        string newContent = Regex.Replace(content, nspPatern, "${1}namespace " + newNamepsace, RegexOptions.Multiline);
+        string newContent = Regex.Replace(content, nspPatern, "${1}namespace " + newNamespace, RegexOptions.Multiline);
 
         File.WriteAllText(filePath, newContent);
     }
@@ -544,8 +544,7 @@ public class NamespaceHelperEditor : Editor
 
         for (int i = 0; i < parts.Length; i++)
         {
-            var part = parts[i];
-            string safePart = Regex.Replace(part, @"^\d+", "");
+            string safePart = Regex.Replace(parts[i], @"^\d+", "");
 
             if (safePart.Length == 0)
                 continue;
